@@ -17,6 +17,12 @@ namespace VDEVCTRLLib
 		/// InternalCall means there is no managed body: the runtime forwards the call to the COM
 		/// object by DispId, so each DispId must match ILW2VDev.
 		/// </summary>
+		[DispId(1)]
+		public virtual extern int IsConnected
+		{
+			[MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
+			get;
+		}
 		[MethodImpl(MethodImplOptions.InternalCall), DispId(2)]
 		public virtual extern void AddChannel([MarshalAs(UnmanagedType.BStr)] string name, [MarshalAs(UnmanagedType.BStr)] string units, double min, double max, int type, ref int chan);
 		[MethodImpl(MethodImplOptions.InternalCall), DispId(3)]

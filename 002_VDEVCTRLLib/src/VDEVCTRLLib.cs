@@ -68,6 +68,36 @@ namespace VDEVCTRLLib
 			this.Finalize();
 			GC.SuppressFinalize(this);
 		}
+
+		public void Finalize()
+		{
+			if (this.m_ConnectionPoint == null)
+			{
+				return;
+			}
+			foreach (_ILW2VDevEvents_SinkHelper sinkHelper in this.m_aEventSinkHelpers)
+			{
+				this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+			}
+			Marshal.ReleaseComObject(this.m_ConnectionPoint);
+		}
+	}
+
+	[Guid("B08DEE12-3251-41EA-90F8-7C95092181EB"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable)]
+	[ComImport]
+	public interface _ILW2VDevEvents
+	{
+	}
+
+	[ComEventInterface(typeof(_ILW2VDevEvents), typeof(_ILW2VDevEvents_EventProvider)), TypeLibType(TypeLibTypeFlags.FHidden)]
+	public interface _ILW2VDevEvents_Event
+	{
+	}
+
+	[Guid("D3A95FBD-BE44-4F39-8BE7-7C23F31B32D2"), CoClass(typeof(LW2VDevClass))]
+	[ComImport]
+	public interface LW2VDev : ILW2VDev, _ILW2VDevEvents_Event
+	{
 	}
 
 	/// <summary>
@@ -78,6 +108,12 @@ namespace VDEVCTRLLib
 	[ComImport]
 	public interface ILW2VDev
 	{
+		[DispId(1)]
+		int IsConnected
+		{
+			[MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
+			get;
+		}
 		[MethodImpl(MethodImplOptions.InternalCall), DispId(2)]
 		void AddChannel([MarshalAs(UnmanagedType.BStr)] string name, [MarshalAs(UnmanagedType.BStr)] string units, double min, double max, int type, ref int chan);
 		[MethodImpl(MethodImplOptions.InternalCall), DispId(3)]
