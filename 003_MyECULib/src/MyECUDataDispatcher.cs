@@ -54,6 +54,7 @@ namespace MyECULib {
                 MyECUData data = source.GetECUdata();
                 dataRecieved(data);
             }
+            dataClosed();
         }
 
         private static void startProcessing(object data) {

@@ -44,6 +44,7 @@ namespace MyECULib {
         }
 
         public override void Close() {
+            base.Close();
             if (serialPort != null) {
                 try {
                     serialPort.Close();
