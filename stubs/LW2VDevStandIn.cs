@@ -27,8 +27,7 @@ namespace Stubs
 
 		public void AddChannel(string name, string units, double min, double max, int type, ref int chan)
 		{
-			chan = channels.Count;
-			channels.Add(new Channel { name = name, units = units, min = min, max = max, type = type });
+			AddChannelEx(name, units, min, max, type, null, 0, 0, 0, ref chan);
 		}
 
 		public void SetValue(int chan, double value)

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests {
     public class MyECULibTests {
         // A record as the ECU sends it: type, byte count, data, then the sum of the data bytes modulo 256.
-        public static string Record(char type, string data) {
+        static string Record(char type, string data) {
             int sum = 0;
             for (int i = 0; i < data.Length; i += 2) sum += Convert.ToInt32(data.Substring(i, 2), 16);
             return type + (data.Length / 2).ToString("X2") + data + (sum & 0xFF).ToString("X2");
