@@ -54,6 +54,10 @@ namespace MyECULib {
         }
 
         public bool setOutputFile(string filename) {
+            if (sw != null) {
+                sw.Close();
+                sw = null;
+            }
             try {
                 sw = File.CreateText(filename);
                 sw.NewLine = "\r\n"; //override default to be more readable.
