@@ -58,8 +58,8 @@ namespace MyECULib {
         }
 
         private static void startProcessing(object data) {
-            MyECUDataDispatcher snmpds = (MyECUDataDispatcher)data;
-            snmpds.BlockingReadLine();
+            MyECUDataDispatcher dispatcher = (MyECUDataDispatcher)data;
+            dispatcher.BlockingReadLine();
         }
     }
 }
