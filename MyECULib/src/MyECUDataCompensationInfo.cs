@@ -75,13 +75,10 @@ namespace MyECULib {
             if (m.Success) {
                 AirPressure = MyECUData.hexToUInt(m.Groups[1].ToString());
 
-                string converter = m.Groups[2].ToString();
-                UInt32 t = MyECUData.hexToUInt(converter);
                 // Baro factor in fixed point with 16384 as 1.0.
-                this.BaroAdjust = ((double)t / 16384.0);
+                this.BaroAdjust = (MyECUData.hexToUInt(m.Groups[2].ToString()) / 16384.0);
 
-                uint q = MyECUData.hexToUInt(m.Groups[3].ToString());
-                unpackOverloadedInfo(q, ref O2Adjust0, ref O2Index0, ref ClosedLoopActive0);
+                unpackOverloadedInfo(MyECUData.hexToUInt(m.Groups[3].ToString()), ref O2Adjust0, ref O2Index0, ref ClosedLoopActive0);
 
                 this.O2Target0 = MyECUData.valueToVolt(MyECUData.hexToInt(m.Groups[4].ToString()), MyECUData.voltages.Volt5);
                 this.O2Target1 = MyECUData.valueToVolt(MyECUData.hexToInt(m.Groups[5].ToString()), MyECUData.voltages.Volt5);
@@ -93,8 +90,7 @@ namespace MyECULib {
                 this.InjDuration0 = MyECUData.hexToUInt(m.Groups[7].ToString());
                 this.InjDuration1 = (uint)(this.InjDuration0 * this.CylinderOffSet);
 
-                uint qq = MyECUData.hexToUInt(m.Groups[8].ToString());
-                unpackOverloadedInfo(qq, ref O2Adjust1, ref O2Index1, ref this.ClosedLoopActive1);
+                unpackOverloadedInfo(MyECUData.hexToUInt(m.Groups[8].ToString()), ref O2Adjust1, ref O2Index1, ref this.ClosedLoopActive1);
 
                 string deadTime = m.Groups[9].ToString();
                 // An absent optional group gives an empty string, which marks dead time as not

@@ -16,7 +16,7 @@ namespace MyECULib {
         public byte fy;
         public byte fx;
 
-        public double DegPerPulse = 720.0 / MyECUSource.PulsesPer;
+        public double DegPerPulse = MyECUSource.DegPerPulse;
 
         /// <summary>
         /// Anchored at both ends, so the data field must be exactly 48 hex digits; otherwise every
@@ -47,14 +47,10 @@ namespace MyECULib {
                 string InjPulse = m.Groups[9].ToString();
                 InjAdvance = new MyECUDataTimingInfoFullPulse(InjTimeWait, InjPulse);
 
-                string idy = m.Groups[10].ToString();
-                MapIdy = byte.Parse(idy, NumberStyles.HexNumber);
-                string idx = m.Groups[11].ToString();
-                MapIdx = byte.Parse(idx, NumberStyles.HexNumber);
-                string string_fy = m.Groups[12].ToString();
-                fy = byte.Parse(string_fy, NumberStyles.HexNumber);
-                string string_fx = m.Groups[13].ToString();
-                fx = byte.Parse(string_fx, NumberStyles.HexNumber);
+                MapIdy = byte.Parse(m.Groups[10].ToString(), NumberStyles.HexNumber);
+                MapIdx = byte.Parse(m.Groups[11].ToString(), NumberStyles.HexNumber);
+                fy = byte.Parse(m.Groups[12].ToString(), NumberStyles.HexNumber);
+                fx = byte.Parse(m.Groups[13].ToString(), NumberStyles.HexNumber);
             }
         }
 
@@ -91,7 +87,7 @@ namespace MyECULib {
 
             // A crank turn is 360 degrees, so PulsesPer/2 pulses; 24 pulses at 5000 us each give
             // 60000000 / 60000 = 1000 RPM.
-            return 60000000 / ((uint)PulsePeriod * (MyECUSource.PulsesPer / 2));
+            return 60000000 / (PulsePeriod * (MyECUSource.PulsesPer / 2));
         }
 
         public double SpkChargeStart() {
@@ -107,7 +103,7 @@ namespace MyECULib {
         }
 
         public double usToDegrees(uint us) {
-            return (double)us / (double)PulsePeriod * (double)DegPerPulse;
+            return (double)us / PulsePeriod * DegPerPulse;
         }
 
         /// <summary>
@@ -132,11 +128,11 @@ namespace MyECULib {
         /// Map cell index plus an eighth-bit fraction; fx 128 on index 3 gives 3.5.
         /// </summary>
         public double MapThr_x() {
-            return MapIdx + ((double)fx / 256.0);
+            return MapIdx + (fx / 256.0);
         }
 
         public double MapRpm_y() {
-            return MapIdy + ((double)fy / 256.0);
+            return MapIdy + (fy / 256.0);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace MyECULib {
             // Angle before TDC: pulses short of TDCPulse less the elapsed fraction of the next
             // pulse period. With TDCPulse 10, Pulse 7 and TimeWait half of PulsePeriod at 30
             // degrees per pulse, this gives (10 - 7.5) * 30 = 75.
-            double BTDC = (MyECUSource.TDCPulse - ((double)Pulse + 1.0 * (double)TimeWait / (double)PulsePeriod)) * MyECUSource.DegPerPulse;
+            double BTDC = (MyECUSource.TDCPulse - (Pulse + 1.0 * TimeWait / PulsePeriod)) * MyECUSource.DegPerPulse;
             if (BTDC < 0.0) { //normalize to a full cycle.
                 BTDC += 720;
             }
